@@ -1,5 +1,9 @@
 using System.Linq;
 using Menu.Remix.MixedUI;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
+using MonoMod.Cil;
+using MoreSlugcats;
 using Xunit;
 
 namespace BetterPups.Tests
@@ -29,6 +33,37 @@ namespace BetterPups.Tests
             Assert.Equal(new[] { true, true, true, true, false }, boxes.Select(b => b.config.defaultValue));
             Assert.All(boxes, b => Assert.Contains(tab.items.OfType<OpLabel>(), l => l.pos.x == 50f && l.pos.y == b.pos.y));
             Assert.Equal(new[] { "Options", "Debug Options" }, tab.items.OfType<OpLabel>().Where(l => l.bigText).Select(l => l.text));
+        }
+
+        [Fact]
+        public void TravelPreferenceMakesNPCShortcutsUnallowedOrUnwanted()
+        {
+            SlugNPCAI ai = Slugpup(2, 2);
+            var next = new WorldCoordinate(0, 3, 2, -1);
+            var shortcut = new MovementConnection(MovementConnection.MovementType.NPCTransportation, ai.creature.pos, next, 1);
+            var allowed = new PathCost(1f, PathCost.Legality.Allowed);
+
+            Assert.Equal(PathCost.Legality.Unallowed, ai.TravelPreference(shortcut, allowed).legality);
+            Assert.Equal(PathCost.Legality.Allowed, ai.TravelPreference(new MovementConnection(MovementConnection.MovementType.Standard, ai.creature.pos, next, 1), allowed).legality);
+            Options.SlugNPCAvoidShortcut.Value = false;
+            Assert.Equal(PathCost.Legality.Unwanted, ai.TravelPreference(shortcut, allowed).legality);
+        }
+
+        [Fact]
+        public void MovementPatchSkipsTheShortcutCheckOnlyWhenAvoiding()
+        {
+            var instrs = IL.Player.MovementUpdateDefinition.Body.Instructions;
+            Instruction br = Assert.Single(instrs, i => i.OpCode == OpCodes.Br);
+            Assert.Contains(br.Previous.OpCode, new[] { OpCodes.Brfalse, OpCodes.Brfalse_S });
+            Assert.True(instrs.IndexOf(br) < instrs.IndexOf(instrs.First(i => i.Operand is MethodReference m && m.Name == "get_bodyChunks")));
+            int shortcutCheck = instrs.IndexOf(instrs.Single(i => i.Operand is FieldReference f && f.Name == "NPCTransportation"));
+            Assert.Same(instrs.Skip(shortcutCheck).First(i => i.OpCode == OpCodes.Ldarg_0), br.Operand);
+
+            Options.SlugNPCAvoidShortcut.Value = false;
+            MethodDefinition fresh = IL.Player.ReadMovementUpdate();
+            var before = fresh.Body.Instructions.Select(i => i.ToString()).ToList();
+            Plugin.PlayerOnMovementUpdate(new ILContext(fresh));
+            Assert.Equal(before, fresh.Body.Instructions.Select(i => i.ToString()));
         }
     }
 }
