@@ -136,9 +136,9 @@ public class BetterPupsCore : BaseUnityPlugin
         if (self.creature.creatureTemplate.type == CreatureTemplate.Type.Slugcat)
         {
             List<WorldCoordinate> sidetiles = new List<WorldCoordinate>();
-            // This reads the plugin's world field, which is initialised to null and not assigned
-            // in this class. The loop runs over the world's room range, starting at
-            // firstRoomIndex, and uses i + firstRoomIndex as the room index.
+            // The world being set up is the path finder's own. The loop runs over the world's
+            // room range, starting at firstRoomIndex, and uses i + firstRoomIndex as the room index.
+            world = self.world;
             for (int i = 0; i < world.NumberOfRooms; i++)
             {
                 for (int j = 0; j < world.GetAbstractRoom(i + world.firstRoomIndex).nodes.Length; j++)
