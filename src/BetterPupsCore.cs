@@ -51,7 +51,7 @@ public class BetterPupsCore : BaseUnityPlugin
 
     public void OnDisable()
     {
-
+        BetterPupsModdedEnums.MovementConnectionType.UnregisterValues();
     }
 
     public void SlugNPCAIPathingAssist(On.MoreSlugcats.SlugNPCAI.PathingAssist.orig_ctor orig,MoreSlugcats.SlugNPCAI.PathingAssist self,AbstractCreature slug)
@@ -266,6 +266,7 @@ public class BetterPupsCore : BaseUnityPlugin
             if (IsInit) return;
             IL.Player.MovementUpdate += PlayerOnMovementUpdate;
             MachineConnector.SetRegisteredOI("modmaker.betterpups", Options);
+            BetterPupsModdedEnums.MovementConnectionType.RegisterValues();
             IsInit = true;
 
         }

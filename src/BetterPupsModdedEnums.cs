@@ -5,18 +5,23 @@ namespace BetterPups
         public class MovementConnectionType
         {
             /// <summary>
-            /// These fields stay unassigned because RegisterValues has an empty body.
+            /// Set by RegisterValues when the mods are initialised, and null again after UnregisterValues.
             /// </summary>
             public static MovementConnection.MovementType NewCreature;
             public static MovementConnection.MovementType AnotherNewCreature;
 
             public static void RegisterValues()
             {
+                NewCreature = new MovementConnection.MovementType("NewCreature", true);
+                AnotherNewCreature = new MovementConnection.MovementType("AnotherNewCreature", true);
             }
 
             public static void UnregisterValues()
             {
-
+                NewCreature?.Unregister();
+                NewCreature = null;
+                AnotherNewCreature?.Unregister();
+                AnotherNewCreature = null;
             }
         }
     }
