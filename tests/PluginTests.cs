@@ -65,5 +65,25 @@ namespace BetterPups.Tests
             Plugin.PlayerOnMovementUpdate(new ILContext(fresh));
             Assert.Equal(before, fresh.Body.Instructions.Select(i => i.ToString()));
         }
+
+        [Fact]
+        public void ModdedMovementTypesAreRegisteredUntilDisable()
+        {
+            var names = new[] { "NewCreature", "AnotherNewCreature" };
+            try
+            {
+                Assert.Equal(names, new[] { BetterPupsModdedEnums.MovementConnectionType.NewCreature, BetterPupsModdedEnums.MovementConnectionType.AnotherNewCreature }.Select(t => t.value));
+                Assert.All(names, name => Assert.Contains(name, MovementConnection.MovementType.values));
+
+                Plugin.OnDisable();
+                Assert.Null(BetterPupsModdedEnums.MovementConnectionType.NewCreature);
+                Assert.Null(BetterPupsModdedEnums.MovementConnectionType.AnotherNewCreature);
+                Assert.All(names, name => Assert.DoesNotContain(name, MovementConnection.MovementType.values));
+            }
+            finally
+            {
+                BetterPupsModdedEnums.MovementConnectionType.RegisterValues();
+            }
+        }
     }
 }
