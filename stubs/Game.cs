@@ -238,7 +238,11 @@ public class Room
 
     public Tile GetTile(WorldCoordinate pos) => GetTile(pos.x, pos.y);
 
-    public Tile GetTile(Vector2 pos) => GetTile(GetTilePosition(pos).x, GetTilePosition(pos).y);
+    public Tile GetTile(Vector2 pos)
+    {
+        IntVector2 tile = GetTilePosition(pos);
+        return GetTile(tile.x, tile.y);
+    }
 
     public IntVector2 GetTilePosition(Vector2 pos) => new IntVector2((int)Math.Floor(pos.x / 20f), (int)Math.Floor(pos.y / 20f));
 

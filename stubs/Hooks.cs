@@ -10,7 +10,7 @@ using MonoMod.Cil;
 
 namespace On
 {
-    public static class Hooks
+    internal static class Hooks
     {
         private static readonly Dictionary<Type, List<Delegate>> lists = new Dictionary<Type, List<Delegate>>();
 
