@@ -27,9 +27,9 @@ namespace On
         public static TOrig Chain<TOrig>(TOrig body) where TOrig : Delegate
         {
             TOrig orig = body;
+            ParameterExpression[] args = typeof(TOrig).GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
             foreach (Delegate hook in For<TOrig>())
             {
-                ParameterExpression[] args = typeof(TOrig).GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
                 orig = Expression.Lambda<TOrig>(Expression.Invoke(Expression.Constant(hook), new Expression[] { Expression.Constant(orig) }.Concat(args)), args).Compile();
             }
             return orig;
