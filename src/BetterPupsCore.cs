@@ -302,12 +302,13 @@ public class BetterPupsCore : BaseUnityPlugin
     public PathCost SlugNPCAICheckConnectionCost(On.PathFinder.orig_CheckConnectionCost orig,PathFinder self,PathFinder.PathingCell start,PathFinder.PathingCell goal,MovementConnection connection,bool followingPath)
     {
         PathCost flag = orig(self,start,goal,connection,followingPath);
-        // This applies only to upward connections whose goal tile has a beam. If every tile from
+        // This applies only to slugcat path finders, on upward connections whose goal tile has a
+        // beam; every other creature keeps orig's cost. If every tile from
         // the start up to, but not including, the goal is either air or a beam, the cost computed
         // by orig is replaced with an Allowed cost of 100 per unit of distance. For example, a
         // distance of 3 gives a cost of 300. This override also lifts an Unallowed result from
         // orig.
-        if (start.worldCoordinate.y < goal.worldCoordinate.y)
+        if (self.creature.creatureTemplate.type == CreatureTemplate.Type.Slugcat && start.worldCoordinate.y < goal.worldCoordinate.y)
         {
             if (self.realizedRoom.GetTile(goal.worldCoordinate).AnyBeam)
             {

@@ -70,6 +70,8 @@ namespace BetterPups.Tests
 
             PathCost cost = ai.pathFinder.CheckConnectionCost(start, goal, up, false);
             Assert.Equal((300f, PathCost.Legality.Allowed), (cost.resistance, cost.legality));
+            var other = new StandardPather(null, null, new AbstractCreature(new CreatureTemplate(new CreatureTemplate.Type("Other")), start.worldCoordinate, ai.creature.Room));
+            Assert.Equal(PathCost.Legality.Unallowed, other.CheckConnectionCost(start, goal, up, false).legality);
             room.Tiles[2, 1].Terrain = Room.Tile.TerrainType.Solid;
             Assert.Equal(PathCost.Legality.Unallowed, ai.pathFinder.CheckConnectionCost(start, goal, up, false).legality);
             room.Tiles[2, 1].Terrain = Room.Tile.TerrainType.Air;
