@@ -1,7 +1,5 @@
  using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Security.Permissions;
 using BepInEx;
 using MonoMod.Cil;
 using Mono.Cecil.Cil;
@@ -25,7 +23,6 @@ public class BetterPupsCore : BaseUnityPlugin
         try
         {
             Options = new BetterPupsOptions(this, Logger);
-            string curria = Directory.GetCurrentDirectory();
         }
         catch (Exception ex)
         {
@@ -158,24 +155,20 @@ public class BetterPupsCore : BaseUnityPlugin
                     }
                 }
             }
-            bool flag = true;
-            if (flag)
+            for (int j = 0; j < sidetiles.Count; j++)
             {
-                for (int j = 0; j < sidetiles.Count; j++)
+                for (int k = 0; k < sidetiles.Count; k++)
                 {
-                    for (int k = 0; k < sidetiles.Count; k++)
+                    if (j == k)
                     {
-                        if (j == k)
-                        {
-                            continue;
-                        }
-                        // Every side exit in the world gets a SideHighway link to every other side
-                        // exit, in both directions, so n side exits add n*(n-1) outgoing and
-                        // n*(n-1) incoming connections. For example, 4 side exits add 12 of each.
-                        // The j == k skip keeps a tile from linking to itself.
-                        self.AITileAtWorldCoordinate(sidetiles[j]).outgoingPaths.Add(new MovementConnection(MovementConnection.MovementType.SideHighway, sidetiles[j], sidetiles[k], world.SideHighwayDistanceBetweenNodes(sidetiles[j], sidetiles[k])));
-                        self.AITileAtWorldCoordinate(sidetiles[j]).incomingPaths.Add(new MovementConnection(MovementConnection.MovementType.SideHighway, sidetiles[k], sidetiles[j], world.SideHighwayDistanceBetweenNodes(sidetiles[k], sidetiles[j])));
+                        continue;
                     }
+                    // Every side exit in the world gets a SideHighway link to every other side
+                    // exit, in both directions, so n side exits add n*(n-1) outgoing and
+                    // n*(n-1) incoming connections. For example, 4 side exits add 12 of each.
+                    // The j == k skip keeps a tile from linking to itself.
+                    self.AITileAtWorldCoordinate(sidetiles[j]).outgoingPaths.Add(new MovementConnection(MovementConnection.MovementType.SideHighway, sidetiles[j], sidetiles[k], world.SideHighwayDistanceBetweenNodes(sidetiles[j], sidetiles[k])));
+                    self.AITileAtWorldCoordinate(sidetiles[j]).incomingPaths.Add(new MovementConnection(MovementConnection.MovementType.SideHighway, sidetiles[k], sidetiles[j], world.SideHighwayDistanceBetweenNodes(sidetiles[k], sidetiles[j])));
                 }
             }
         }
@@ -441,7 +434,6 @@ public class BetterPupsCore : BaseUnityPlugin
             // other case, control goes to the side-jump branch or to orig.
             if (destination.y > self.creature.pos.y && self.OnAnyBeam() && Options.SlugNPCPoleJumpUp.Value)
             {
-                bool flag = false;
                 if (!self.abstractAI.DoIHaveAPathToCoordinate(destination))
                 {
 
@@ -550,8 +542,6 @@ public class BetterPupsCore : BaseUnityPlugin
                     {
                         dir = -1;
                     }
-                    WorldCoordinate newCoord = self.creature.pos;
-                    newCoord.x += dir;
                     // The side jump is tried only when the destination is 1 to 4 tiles below and
                     // the creature is standing on a horizontal beam or a solid tile. When dir is
                     // computed, a destination directly below counts as lying to the left (dir =
@@ -604,7 +594,6 @@ public class BetterPupsCore : BaseUnityPlugin
             // This branch runs when the new AI option is off. It follows the same decision tree
             // but sets inputs without calling orig in most cases, so the original movement does
             // not override them on those frames.
-            Player cat = self.friendTracker.friend as Player;
             if (destination.y > self.creature.pos.y && self.OnAnyBeam() && Options.SlugNPCPoleJumpUp.Value)
             {
                 if (!self.abstractAI.DoIHaveAPathToCoordinate(destination))
@@ -721,8 +710,6 @@ public class BetterPupsCore : BaseUnityPlugin
                     {
                         dir = -1;
                     }
-                    WorldCoordinate newCoord = self.creature.pos;
-                    newCoord.x += dir;
                     if (self.creature.pos.y > destination.y && self.creature.pos.y - destination.y < 5 && (self.cat.room.GetTile(self.creature.pos).horizontalBeam || self.cat.room.GetTile(self.creature.pos).Solid))
                     {
                         if (Math.Abs(destination.x - self.creature.pos.x) < 7 || self.OnVerticalBeam())

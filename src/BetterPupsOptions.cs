@@ -1,7 +1,5 @@
 using BepInEx.Logging;
 using Menu.Remix.MixedUI;
-using System.Runtime.CompilerServices;
-using UnityEngine;
 
 namespace BetterPups
 {
