@@ -34,8 +34,8 @@ public class BetterPupsCore : BaseUnityPlugin
     public void OnEnable()
     {
         On.RainWorld.OnModsInit += RainWorldOnOnModsInit;
-        On.MoreSlugcats.SlugNPCAI.Move += SlugNPCAIHook2;
-        On.MoreSlugcats.SlugNPCAI.TravelPreference += SlugNPCAIHook;
+        On.MoreSlugcats.SlugNPCAI.Move += SlugNPCAIMove;
+        On.MoreSlugcats.SlugNPCAI.TravelPreference += SlugNPCAITravelPreference;
         On.MoreSlugcats.SlugNPCAI.GetUpcoming += SlugNPCAIUpcoming;
         On.MoreSlugcats.SlugNPCAI.PathingAssist.ctor += SlugNPCAIPathingAssist;
         On.MoreSlugcats.SlugNPCAI.PathingAssist.VisualizeConnection += SlugNPCAIVisualizeConnection;
@@ -43,7 +43,7 @@ public class BetterPupsCore : BaseUnityPlugin
         On.PathFinder.FindReachableNeighbourIfPossible += SlugNPCAIFindReachableNeighbour;
         On.PathFinder.CheckConnectionCost += SlugNPCAICheckConnectionCost;
         On.PathFinder.SetUpWorld += SlugNPCAISetUpWorld;
-        On.AImap.IsConnectionAllowedForCreature += SlugNPCAIMap;
+        On.AImap.IsConnectionAllowedForCreature += SlugNPCAIIsConnectionAllowed;
     }
 
     public void OnDisable()
@@ -355,14 +355,14 @@ public class BetterPupsCore : BaseUnityPlugin
         }
     }
 
-    private PathCost SlugNPCAIHook(On.MoreSlugcats.SlugNPCAI.orig_TravelPreference orig, SlugNPCAI self, MovementConnection coord, PathCost cost)
+    private PathCost SlugNPCAITravelPreference(On.MoreSlugcats.SlugNPCAI.orig_TravelPreference orig, SlugNPCAI self, MovementConnection connection, PathCost cost)
     {
         // prevcoord records the position at pathing time. The Move hook compares it with the
         // current position to tell when the creature has not moved.
         prevcoord = self.creature.pos;
         // Shortcut-pipe transport is always made less desirable: Unallowed when the avoid option
         // is on, Unwanted otherwise. The cost is then passed on to orig.
-        if (coord.type == MovementConnection.MovementType.NPCTransportation)
+        if (connection.type == MovementConnection.MovementType.NPCTransportation)
         {
             if (Options.SlugNPCAvoidShortcut.Value)
             {
@@ -384,7 +384,7 @@ public class BetterPupsCore : BaseUnityPlugin
                 visualizing = true;
             }
         }
-        return orig(self, coord, cost);
+        return orig(self, connection, cost);
     }
 
     private bool openAhead(WorldCoordinate checkCoord,WorldCoordinate destCoord,int dir,Room room)
@@ -407,7 +407,7 @@ public class BetterPupsCore : BaseUnityPlugin
         return true;
     }
 
-    private bool SlugNPCAIMap(On.AImap.orig_IsConnectionAllowedForCreature orig,AImap self,MovementConnection connection,CreatureTemplate crit)
+    private bool SlugNPCAIIsConnectionAllowed(On.AImap.orig_IsConnectionAllowedForCreature orig,AImap self,MovementConnection connection,CreatureTemplate crit)
     {
         // A DoubleReachUp connection is refused when any of the four tiles above its start is
         // accessible. In that case the creature is expected to climb through those tiles instead.
@@ -423,7 +423,7 @@ public class BetterPupsCore : BaseUnityPlugin
         return orig(self,connection,crit);
     }
 
-    private void SlugNPCAIHook2(On.MoreSlugcats.SlugNPCAI.orig_Move orig, SlugNPCAI self)
+    private void SlugNPCAIMove(On.MoreSlugcats.SlugNPCAI.orig_Move orig, SlugNPCAI self)
     {
         WorldCoordinate destination = self.abstractAI.destination;
         List<MovementConnection> upcoming = self.GetUpcoming();
