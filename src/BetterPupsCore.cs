@@ -294,7 +294,7 @@ public class BetterPupsCore : BaseUnityPlugin
 
     public PathCost SlugNPCAICheckConnectionCost(On.PathFinder.orig_CheckConnectionCost orig,PathFinder self,PathFinder.PathingCell start,PathFinder.PathingCell goal,MovementConnection connection,bool followingPath)
     {
-        PathCost flag = orig(self,start,goal,connection,followingPath);
+        PathCost cost = orig(self,start,goal,connection,followingPath);
         // This applies only to slugcat path finders, on upward connections whose goal tile has a
         // beam; every other creature keeps orig's cost. If every tile from
         // the start up to, but not including, the goal is either air or a beam, the cost computed
@@ -305,7 +305,7 @@ public class BetterPupsCore : BaseUnityPlugin
         {
             if (self.realizedRoom.GetTile(goal.worldCoordinate).AnyBeam)
             {
-                bool flag2 = true;
+                bool pathClear = true;
                 // The scan starts at the start tile itself (i = 0). A solid start tile therefore
                 // cancels the override, even if everything above it is clear.
                 for (int i = 0; start.worldCoordinate.y + i < goal.worldCoordinate.y; i++)
@@ -314,18 +314,18 @@ public class BetterPupsCore : BaseUnityPlugin
 
                     if (self.realizedRoom.GetTile(newcoord).Terrain != Room.Tile.TerrainType.Air && !self.realizedRoom.GetTile(newcoord).AnyBeam)
                     {
-                        flag2 = false;
+                        pathClear = false;
                         break;
                     }
                 }
 
-                if (flag2)
+                if (pathClear)
                 {
-                    flag = new PathCost(100f * connection.distance, PathCost.Legality.Allowed);
+                    cost = new PathCost(100f * connection.distance, PathCost.Legality.Allowed);
                 }
             }
         }
-        return flag;
+        return cost;
     }
 
     public void PlayerOnMovementUpdate(MonoMod.Cil.ILContext il)
@@ -443,14 +443,14 @@ public class BetterPupsCore : BaseUnityPlugin
                     }
                     else if (self.OnVerticalBeam() && !self.cat.room.GetTile(self.cat.bodyChunks[0].pos).horizontalBeam)
                     {
-                        bool flag2 = false;
+                        bool beamAbove = false;
                         for (int i = 2; i < 6; i++)
                         {
                             WorldCoordinate newcoords = new WorldCoordinate(self.creature.pos.room, self.creature.pos.x, self.creature.pos.y + i, self.creature.pos.abstractNode);
 
                             if (self.cat.room.GetTile(newcoords).AnyBeam)
                             {
-                                flag2 = true;
+                                beamAbove = true;
                                 break;
                             }
                         }
@@ -458,7 +458,7 @@ public class BetterPupsCore : BaseUnityPlugin
                         // 2 to 5 tiles above. A held full-strength upward jump is forced with a
                         // jumpBoost of 100 and 30 frames of simulated held jump, and orig then
                         // runs with these inputs already set.
-                        if (self.cat.animation == Player.AnimationIndex.BeamTip && flag2)
+                        if (self.cat.animation == Player.AnimationIndex.BeamTip && beamAbove)
                         {
                             self.cat.input[0].y = 1;
                             self.jumping = true;
