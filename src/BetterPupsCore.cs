@@ -104,7 +104,7 @@ public class BetterPupsCore : BaseUnityPlugin
         Futile.stage.AddChild(self.behaviorType);
         Futile.stage.AddChild(self.followCloseness);
         Futile.stage.AddChild(self.toldToPlay);
-        self.AI = (slug.abstractAI.RealAI as SlugNPCAI);
+        self.AI = slug.abstractAI.RealAI as SlugNPCAI;
     }
 
     public void SlugNPCAIVisualizeInput(On.MoreSlugcats.SlugNPCAI.PathingAssist.orig_VisualizeInput orig, MoreSlugcats.SlugNPCAI.PathingAssist self, Player.InputPackage input)
@@ -117,9 +117,9 @@ public class BetterPupsCore : BaseUnityPlugin
         // Horizontal and vertical input are shown as markers offset 8 pixels from sprite 2 in the
         // input's direction, and each is hidden when its axis is zero. Sprite 25 is shown only
         // while jump is held.
-        self.dbsprts[23].pos = self.dbsprts[2].pos + new Vector2((float)(input.x * 8), 0f);
+        self.dbsprts[23].pos = self.dbsprts[2].pos + new Vector2(input.x * 8, 0f);
         self.dbsprts[23].sprite.isVisible = input.x != 0;
-        self.dbsprts[24].pos = self.dbsprts[2].pos + new Vector2(0f, (float)(input.y * 8));
+        self.dbsprts[24].pos = self.dbsprts[2].pos + new Vector2(0f, input.y * 8);
         self.dbsprts[24].sprite.isVisible = input.y != 0;
         self.dbsprts[25].pos = self.dbsprts[2].pos;
         self.dbsprts[25].sprite.isVisible = input.jmp;
